@@ -34,8 +34,7 @@ namespace UnityEngine
 	{
 		public void RPC(string name, RPCMode mode, params object[] args)
 		{
-			if (Network.server != null)
-				Network.queue.Add(new Network.Message { Name = name, Args = args, ToServer = true });
+			Network.queue.Add(new Network.Message { Name = name, Args = args, ToServer = true });
 		}
 
 		public void RPC(string name, NetworkPlayer target, params object[] args)
@@ -82,10 +81,16 @@ namespace UnityEngine
 
 		public static void Disconnect()
 		{
-			if (!connected)
-				return;
-			connected = false;
-			queue.Add(new Message { Name = "OnPlayerDisconnected", Args = new object[] { local }, ToServer = true });
+			if (connected)
+				CloseConnection(local, true);
+		}
+
+		// The server closes a player's connection.
+		public static void CloseConnection(NetworkPlayer target, bool sendDisconnectionNotification)
+		{
+			if (target == local)
+				connected = false;
+			queue.Add(new Message { Name = "OnPlayerDisconnected", Args = new object[] { target }, ToServer = true });
 		}
 
 		// Delivers what was sent before this frame; a message to a player who is not connected is dropped.
@@ -95,6 +100,8 @@ namespace UnityEngine
 			queue.Clear();
 			foreach (Message m in batch)
 			{
+				if (m.ToServer && server == null)
+					continue;
 				if (m.Name.StartsWith("OnPlayer"))
 				{
 					foreach (MonoBehaviour mb in server.components.OfType<MonoBehaviour>())
