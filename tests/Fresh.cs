@@ -43,9 +43,11 @@ public static class Fresh
 	}
 
 	/// <summary>A scene whose player logs in to an account with this hero (a new hero if none).</summary>
-	public static Scene LoggedIn(Hero hero = null)
+	public static Scene LoggedIn(Hero hero = null, Action<GameServer> setup = null)
 	{
 		Scene s = Scene();
+		if (setup != null)
+			setup(s.GameServer);
 		s.GameServer.Accounts["merlin"] = new Account { Password = "secret", Hero = hero ?? new Hero() };
 		MainClient.Login = "merlin";
 		MainClient.Password = "secret";
