@@ -37,18 +37,16 @@ public static class Program
 		s.Client.GetComponent<NetworkView>().RPC("SearchGame", RPCMode.Server, Network.player, Room.Party1.pId, 0);
 		s.Until(() => MoveControll.TimerOfStart <= 0f && s.Move.PlayerPerson != null, 1000);
 		Frame(s);
-		Console.WriteLine("The battle screen:");
-		Console.WriteLine(s.ScreenText());
 
 		// The bot walks at 1 unit a second, so each spell is aimed where the bot will be when it arrives.
 		string[] attacks = { "StunSpell", "FireBall", "EnergyBall", "DeathCoil", "FireArrow", "HealSpell", "CleanSpell" };
-		Vector3 last = Vector3.zero;
+		Vector3 last = s.Live("Bot").Select(x => x.transform.position).FirstOrDefault();
 		for (int frame = 0; frame < 50 * 120 && GameSost.CSost != 100; frame++)
 		{
 			GameObject bot = s.Live("Bot").FirstOrDefault();
 			Vector3 velocity = bot == null ? Vector3.zero : (bot.transform.position - last) / Scene.Step;
 			last = bot == null ? last : bot.transform.position;
-			Spell ready = s.Move.SpellsCell.Select(x => x.Spell).FirstOrDefault(x => attacks.Contains(x.Name) && x.CurrentCooldown >= x.Cooldown
+			Spell ready = attacks.Select(n => s.Move.SpellsCell.Select(x => x.Spell).FirstOrDefault(x => x.Name == n)).FirstOrDefault(x => x != null && x.CurrentCooldown >= x.Cooldown
 				&& x.ManaCost <= MoveControll.MP && (x.Name != "HealSpell" || MoveControll.HP < 60) && (x.Name != "CleanSpell" || MoveControll.isCourse));
 			if (frame % 10 == 0 && bot != null && ready != null && !MoveControll.isStuned)
 			{
@@ -58,6 +56,11 @@ public static class Program
 					aim = bot.transform.position + velocity * ((aim - s.Move.PlayerPerson.transform.position).magnitude / 2.5f + Scene.Step);
 				if (ready.IsDirected)
 					s.Click(aim);
+				if (frame == 0)
+				{
+					Console.WriteLine("The battle screen after the first cast:");
+					Console.WriteLine(s.ScreenText());
+				}
 			}
 			else if (frame % 400 == 200)
 			{

@@ -62,12 +62,14 @@ public static class Fresh
 		s.Client.GetComponent<NetworkView>().RPC(name, RPCMode.Server, args);
 	}
 
-	/// <summary>Bob, a second player, logs in.</summary>
-	public static void BobLogsIn(this Scene s)
+	/// <summary>Another player, such as Bob, logs in from a machine of its own.</summary>
+	public static NetworkPlayer LogsIn(this Scene s, string name)
 	{
-		s.GameServer.Accounts["bob"] = new Account { Password = "pw", Hero = new Hero() };
-		s.Send("HalloServer", Bob, "bob", "pw", false, "0.1.0");
+		NetworkPlayer pl = new NetworkPlayer(name + "-guid");
+		s.GameServer.Accounts[name] = new Account { Password = "pw", Hero = new Hero() };
+		s.Send("HalloServer", pl, name, "pw", false, "0.1.0");
 		s.Frames(3);
+		return pl;
 	}
 
 	/// <summary>A training room, after the countdown, with the bot held still unless told.</summary>

@@ -89,7 +89,7 @@ public class SessionTests
 		s.GameServer.Accounts["merlin"] = new Account { Password = "secret", Hero = new Hero() };
 		MainClient.Login = "merlin";
 		MainClient.Password = "secret";
-		s.BobLogsIn();
+		s.LogsIn("bob");
 		Assert.True(s.Until(() => MainClient.Queue == 1, 50));
 		Assert.Equal(0, Characters.lvl);
 		Network.CloseConnection(Fresh.Bob, true);
@@ -125,7 +125,7 @@ public class SessionTests
 	public void AnotherPlayersMessageArrives()
 	{
 		Scene s = Fresh.LoggedIn();
-		s.BobLogsIn();
+		s.LogsIn("bob");
 		s.Send("SendMessages", "merlin", "bob", "hello");
 		s.Frames(3);
 		Assert.Equal("bob: hello", MainClient.MessageCollection.Single());
@@ -136,7 +136,7 @@ public class SessionTests
 	public void QuestionShowsUnlessAMessageIsShowing()
 	{
 		Scene s = Fresh.LoggedIn();
-		s.BobLogsIn();
+		s.LogsIn("bob");
 		s.Send("AskFriendQ", "bob", "merlin", "friend");
 		s.Frames(3);
 		Assert.Equal(20, GameSost.CSost);
@@ -156,7 +156,7 @@ public class SessionTests
 	public void AcceptedPartyInviteMakesAPartyOfTwo()
 	{
 		Scene s = Fresh.LoggedIn();
-		s.BobLogsIn();
+		s.LogsIn("bob");
 		s.Send("AnswerTheQuestions", "bob", "merlin", "party");
 		s.Frames(3);
 		Assert.Equal(2, Room.Party1.MembersCount);
@@ -171,7 +171,7 @@ public class SessionTests
 	public void PartnerLeavingWhileWaiting(int isOneForTwo)
 	{
 		Scene s = Fresh.LoggedIn();
-		s.BobLogsIn();
+		s.LogsIn("bob");
 		s.Send("AnswerTheQuestions", "bob", "merlin", "party");
 		s.Frames(3);
 		MainClient.IsOneForTwo = isOneForTwo;

@@ -20,7 +20,7 @@ namespace UnityEngine
 		public override string ToString() { return guid; }
 	}
 
-	public enum RPCMode { Server, Others, All }
+	public enum RPCMode { Server }
 
 	[AttributeUsage(AttributeTargets.Method)]
 	public class RPCAttribute : Attribute { }
