@@ -52,16 +52,14 @@ namespace UnityEngine
 				float near = float.NegativeInfinity, far = float.PositiveInfinity;
 				for (int a = 0; a < 3; a++)
 				{
-					float o = a == 0 ? ray.origin.x : a == 1 ? ray.origin.y : ray.origin.z;
-					float d = a == 0 ? ray.direction.x : a == 1 ? ray.direction.y : ray.direction.z;
-					float lo = a == 0 ? min.x : a == 1 ? min.y : min.z, hi = a == 0 ? max.x : a == 1 ? max.y : max.z;
+					float o = ray.origin[a], d = ray.direction[a];
 					if (Math.Abs(d) < 1e-9f)
 					{
-						if (o < lo || o > hi)
+						if (o < min[a] || o > max[a])
 							far = -1f;
 						continue;
 					}
-					float t1 = (lo - o) / d, t2 = (hi - o) / d;
+					float t1 = (min[a] - o) / d, t2 = (max[a] - o) / d;
 					near = Math.Max(near, Math.Min(t1, t2));
 					far = Math.Min(far, Math.Max(t1, t2));
 				}

@@ -44,13 +44,9 @@ namespace UnityEngine
 					mb.started = true;
 					Send(mb, "Start");
 				}
-			foreach (MonoBehaviour mb in behaviours.ToArray())
-				if (mb.started && Live(mb))
-					Send(mb, "Update");
+			Broadcast("Update");
 			GUI.Drawn.Clear();
-			foreach (MonoBehaviour mb in behaviours.ToArray())
-				if (mb.started && Live(mb))
-					Send(mb, "OnGUI");
+			Broadcast("OnGUI");
 			foreach (GameObject go in destroyQueue.ToArray())
 				Remove(go);
 			destroyQueue.Clear();
@@ -62,6 +58,14 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in behaviours.ToArray())
 				if (Live(mb))
 					Send(mb, "OnApplicationPause", paused);
+		}
+
+		// A frame message to every started, live behaviour.
+		static void Broadcast(string message)
+		{
+			foreach (MonoBehaviour mb in behaviours.ToArray())
+				if (mb.started && Live(mb))
+					Send(mb, message);
 		}
 
 		static MonoBehaviour[] Pending() { return behaviours.Where(x => !x.started && Live(x)).ToArray(); }

@@ -50,6 +50,8 @@ namespace UnityEngine
 			public string Name;
 			public object[] Args;
 			public bool ToServer;
+			// A server message such as OnPlayerConnected, called on every script of the server object.
+			public bool Notice;
 			public NetworkPlayer Target;
 		}
 
@@ -76,7 +78,7 @@ namespace UnityEngine
 				return;
 			}
 			connected = true;
-			queue.Add(new Message { Name = "OnPlayerConnected", Args = new object[] { local }, ToServer = true });
+			queue.Add(new Message { Name = "OnPlayerConnected", Args = new object[] { local }, ToServer = true, Notice = true });
 		}
 
 		public static void Disconnect()
@@ -90,7 +92,7 @@ namespace UnityEngine
 		{
 			if (target == local)
 				connected = false;
-			queue.Add(new Message { Name = "OnPlayerDisconnected", Args = new object[] { target }, ToServer = true });
+			queue.Add(new Message { Name = "OnPlayerDisconnected", Args = new object[] { target }, ToServer = true, Notice = true });
 		}
 
 		// Delivers what was sent before this frame; a message to a player who is not connected is dropped.
@@ -102,7 +104,7 @@ namespace UnityEngine
 			{
 				if (m.ToServer && server == null)
 					continue;
-				if (m.Name.StartsWith("OnPlayer"))
+				if (m.Notice)
 				{
 					foreach (MonoBehaviour mb in server.components.OfType<MonoBehaviour>())
 						Host.Send(mb, m.Name, m.Args);
