@@ -311,9 +311,14 @@ public class GameServer : MonoBehaviour
 		return room;
 	}
 
+	ServerRoom RoomById(int roomId)
+	{
+		return Rooms.FirstOrDefault(x => x.Id == roomId);
+	}
+
 	void ToRoom(int roomId, string name, params object[] args)
 	{
-		ServerRoom room = Rooms.FirstOrDefault(x => x.Id == roomId);
+		ServerRoom room = RoomById(roomId);
 		if (room != null)
 			foreach (NetworkPlayer pl in room.Players)
 				Send(pl, name, args);
@@ -341,7 +346,7 @@ public class GameServer : MonoBehaviour
 
 	[RPC] void BuffImpactToServer(int roomId, int PlId, string belong, string impact)
 	{
-		ServerRoom room = Rooms.FirstOrDefault(x => x.Id == roomId);
+		ServerRoom room = RoomById(roomId);
 		if (room != null && room.Players.Any(x => x.guid == belong))
 			Send(room.Players.First(x => x.guid == belong), "BuffImpactClient", PlId, impact);
 	}
@@ -349,7 +354,7 @@ public class GameServer : MonoBehaviour
 	// An empty belong is the bot's death, which the room wins.
 	[RPC] void RemovePlayersObjects(int roomId, string belong)
 	{
-		ServerRoom room = Rooms.FirstOrDefault(x => x.Id == roomId);
+		ServerRoom room = RoomById(roomId);
 		if (room == null)
 			return;
 		if (belong == string.Empty)
