@@ -38,12 +38,15 @@ public static class Program
 		s.Until(() => MoveControll.TimerOfStart <= 0f && s.Move.PlayerPerson != null, 1000);
 		Frame(s);
 
-		// The bot walks at 1 unit a second, so each spell is aimed where the bot will be when it arrives.
+		// The hero walks up to the bot; the bot walks at 1 unit a second, so spells lead it.
 		string[] attacks = { "StunSpell", "FireBall", "EnergyBall", "DeathCoil", "FireArrow", "HealSpell", "CleanSpell" };
+		s.Click(Vector3.zero);
+		s.Until(() => s.Move.PlayerPerson.transform.position.z < 0.05f, 200);
 		Vector3 last = s.Live("Bot").Select(x => x.transform.position).FirstOrDefault();
 		for (int frame = 0; frame < 50 * 120 && GameSost.CSost != 100; frame++)
 		{
 			GameObject bot = s.Live("Bot").FirstOrDefault();
+			float botHP = BotScript.HP;
 			Vector3 velocity = bot == null ? Vector3.zero : (bot.transform.position - last) / Scene.Step;
 			last = bot == null ? last : bot.transform.position;
 			Spell ready = attacks.Select(n => s.Move.SpellsCell.Select(x => x.Spell).FirstOrDefault(x => x.Name == n)).FirstOrDefault(x => x != null && x.CurrentCooldown >= x.Cooldown
@@ -62,13 +65,9 @@ public static class Program
 					Console.WriteLine(s.ScreenText());
 				}
 			}
-			else if (frame % 400 == 200)
-			{
-				s.Click(s.Move.PlayerPerson.transform.position + new Vector3(frame % 800 == 200 ? 0.6f : -0.6f, 0f, 0f));
-			}
 			else
 				Frame(s);
-			if (frame % 250 == 0)
+			if (frame % 250 == 0 || BotScript.HP < botHP)
 				Console.WriteLine("t=" + (frame * Scene.Step).ToString("0.0") + "s hero HP " + MoveControll.HP.ToString("0") + " MP " + MoveControll.MP.ToString("0")
 					+ ", bot HP " + BotScript.HP.ToString("0"));
 		}

@@ -38,7 +38,6 @@ public class Spell
 	//creation as copy
 	public Spell(Spell spell)
 	{
-		// The copy leaves out Speed, so copies get a speed of 0.
 		Name = spell.Name;
 		SpellTx = spell.SpellTx;
 		ManaCost = spell.ManaCost;
@@ -49,6 +48,7 @@ public class Spell
 		IsDirected = spell.IsDirected;
 		School = spell.School;
 		Price = spell.Price;
+		Speed = spell.Speed;
 	}
 
 }

@@ -62,6 +62,7 @@ public class SessionTests
 		Assert.Equal(new[] { "fire 2", "water 2", "air 2", "earth 5", "death 2" }, Characters.Schools.Select(x => x.Name + " " + x.Value));
 		Assert.Equal(new[] { true, false, true, false }, Characters.SpellBook.Select(x => x.IsHaveSpell));
 		Assert.Equal("FireBall", Characters.SpellBook[2].Spell.Name);
+		Assert.Equal(3f, Characters.SpellBook[2].Spell.Speed);
 		Assert.Equal(SpellBook.SpellsRects[2], Characters.SpellBook[2].SpellRect);
 		Assert.Null(Characters.SpellBook[3].Spell);
 		Assert.Equal(130f, MoveControll.HP);
