@@ -322,8 +322,8 @@ public class BotScript : MonoBehaviour {
 		
 		if (tp_sp.Name == "HealSpell")
 		{
-            // Healing is skipped at full HP. Otherwise it adds intell * 2 + 10 with no cap, for
-            // example intell 5 gives +20 even above the max.
+            // Healing is skipped at full HP. Otherwise it adds intell * 2 + 10, capped at the max,
+            // for example intell 5 gives +20.
             if (HP >= Characters.con * 10)
             {
                 tp_sp = null;             
@@ -331,6 +331,10 @@ public class BotScript : MonoBehaviour {
             else
             {
                HP += Characters.intell * 2 + 10;  
+               if (HP > Characters.con * 10)
+               {
+                   HP = Characters.con * 10;
+               }
             }
 		}
 		else if (tp_sp.Name == "CleanSpell")
@@ -353,7 +357,7 @@ public class BotScript : MonoBehaviour {
 		else if (tp_sp.Name == "TeleportSpell")
 		{
 			//заменяется позиция на случайную
-			transform.position = BotPosList[rnd.Next(0, BotPosList.Count - 1)];
+			transform.position = BotPosList[rnd.Next(0, BotPosList.Count)];
 			ThisPos = transform.position;
 		}
 		else if (tp_sp.Name == "Blindness")
@@ -425,9 +429,12 @@ public class BotScript : MonoBehaviour {
 		}
 		if (impact == "naturesfury")
 		{
-			// Sets HP to half the caster's intell instead of subtracting. The integer division
+			// Lowers HP to half the caster's intell, never raising it. The integer division
 			// happens before assignment, so intell 7 gives 3.
-			HP = intell/2;
+			if (HP > intell/2)
+			{
+				HP = intell/2;
+			}
 		}
 		if (impact == "mortalstrike")
 		{

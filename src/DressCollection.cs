@@ -69,9 +69,11 @@ public class DressCollection : MonoBehaviour {
 	{
         // Ids run from 101 for cloaks and from 201 for staffs. Each argument list is name,
         // texture, id, intell, con, mean, lvl, price, then water, fire, death, air, earth.
+        // The static lists are cleared first, so a second instance or a scene reload does not
+        // duplicate every entry.
+        HatesCollection.Clear();
+        StaffsCollection.Clear();
         HatesCollection.Add(new Dress("Cloak of fire", CloakOfFire, 101, 2, 1, 0, 1, 0, 0, 1, 0, 0, 1));
-        // Awake adds to static lists without clearing them, so a second instance or a scene reload
-        // duplicates every entry.
         HatesCollection.Add(new Dress("Cloak of protector", CloakOfEarth, 102, 2, 2, 2, 2, 35, 0, 0, 0, 0, 3));
         HatesCollection.Add(new Dress("Cloak of death", CloakOfDeath, 103, 4, 2, 1, 3, 70, 0, 0, 5, 0, 0));
         HatesCollection.Add(new Dress("Cloak of water", CloakOfWater, 104, 5, 3, 4, 4, 110, 10, 0, 5, 0, 0));

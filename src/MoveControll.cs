@@ -94,19 +94,19 @@ public class MoveControll : MonoBehaviour {
 		SpellBarL = new Rect (0f, 0f, sW * 0.1f, sH);
 		SpellBarR = new Rect (sW * 0.9f, 0f, sW * 0.1f, sH);
 
-		// Exactly ten spells are assumed: five cells down the left bar, five down the right, each
-		// 0.17 of the screen high with 0.025 gaps; fewer owned spells makes these indexes throw.
-		SpellsCell[0].SpellRect =  new Rect (sW * 0.005f, sH * 0.025f, sW * 0.09f, sH * 0.17f);
-		SpellsCell[1].SpellRect =  new Rect (sW * 0.005f, sH * 0.22f, sW * 0.09f, sH * 0.17f);
-		SpellsCell[2].SpellRect =  new Rect (sW * 0.005f, sH * 0.415f, sW * 0.09f, sH * 0.17f);
-		SpellsCell[3].SpellRect =  new Rect (sW * 0.005f, sH * 0.61f, sW * 0.09f, sH * 0.17f);
-		SpellsCell[4].SpellRect =  new Rect (sW * 0.005f, sH * 0.805f, sW * 0.09f, sH * 0.17f);
+		// Up to ten owned spells: five cells down the left bar, five down the right, each 0.17 of
+		// the screen high with 0.025 gaps; cells past the owned spells are skipped.
+		if (SpellsCell.Count > 0) SpellsCell[0].SpellRect =  new Rect (sW * 0.005f, sH * 0.025f, sW * 0.09f, sH * 0.17f);
+		if (SpellsCell.Count > 1) SpellsCell[1].SpellRect =  new Rect (sW * 0.005f, sH * 0.22f, sW * 0.09f, sH * 0.17f);
+		if (SpellsCell.Count > 2) SpellsCell[2].SpellRect =  new Rect (sW * 0.005f, sH * 0.415f, sW * 0.09f, sH * 0.17f);
+		if (SpellsCell.Count > 3) SpellsCell[3].SpellRect =  new Rect (sW * 0.005f, sH * 0.61f, sW * 0.09f, sH * 0.17f);
+		if (SpellsCell.Count > 4) SpellsCell[4].SpellRect =  new Rect (sW * 0.005f, sH * 0.805f, sW * 0.09f, sH * 0.17f);
 
-		SpellsCell[5].SpellRect =  new Rect (sW * 0.905f, sH * 0.025f, sW * 0.09f, sH * 0.17f);
-		SpellsCell[6].SpellRect =  new Rect (sW * 0.905f, sH * 0.22f, sW * 0.09f, sH * 0.17f);
-		SpellsCell[7].SpellRect =  new Rect (sW * 0.905f, sH * 0.415f, sW * 0.09f, sH * 0.17f);
-		SpellsCell[8].SpellRect =  new Rect (sW * 0.905f, sH * 0.61f, sW * 0.09f, sH * 0.17f);
-		SpellsCell[9].SpellRect =  new Rect (sW * 0.905f, sH * 0.805f, sW * 0.09f, sH * 0.17f);
+		if (SpellsCell.Count > 5) SpellsCell[5].SpellRect =  new Rect (sW * 0.905f, sH * 0.025f, sW * 0.09f, sH * 0.17f);
+		if (SpellsCell.Count > 6) SpellsCell[6].SpellRect =  new Rect (sW * 0.905f, sH * 0.22f, sW * 0.09f, sH * 0.17f);
+		if (SpellsCell.Count > 7) SpellsCell[7].SpellRect =  new Rect (sW * 0.905f, sH * 0.415f, sW * 0.09f, sH * 0.17f);
+		if (SpellsCell.Count > 8) SpellsCell[8].SpellRect =  new Rect (sW * 0.905f, sH * 0.61f, sW * 0.09f, sH * 0.17f);
+		if (SpellsCell.Count > 9) SpellsCell[9].SpellRect =  new Rect (sW * 0.905f, sH * 0.805f, sW * 0.09f, sH * 0.17f);
 	}
 
 	void Update () 
@@ -454,7 +454,7 @@ public class MoveControll : MonoBehaviour {
 				{
 					x.GameObj.transform.position = Vector3.MoveTowards (x.GameObj.transform.position, x.Pos, x.speed * Time.deltaTime);
 				} 
-				else if (x.GameObj.GetComponent<Animation> ().name != "Idle2") 
+				else if (!x.GameObj.GetComponent<Animation> ().IsPlaying ("Idle2")) 
 				{
 					x.GameObj.GetComponent<Animation> ().Play ("Idle2");
 				}
@@ -572,9 +572,11 @@ public class MoveControll : MonoBehaviour {
 
 			if (impact == "naturesfury") 
 			{
-				// Nature's fury sets HP outright to half of the local character's intell rather
-				// than subtracting.
-				HP = Characters.intell/2;
+				// Nature's fury lowers HP to half of the local character's intell and never raises it.
+				if (HP > Characters.intell/2)
+				{
+					HP = Characters.intell/2;
+				}
 			}
 
 			if (impact == "mortalstrike") 

@@ -16,6 +16,8 @@ public class SpellBook : MonoBehaviour
     {
 
 		//create rectangles for the grimoire cells
+		SpellsRects.Clear();
+		MainBook.Clear();
 		float w = Screen.width;
         float h = Screen.height;
         // Ten cells: five down the left edge and five down the right, each 9% wide and 17% tall,

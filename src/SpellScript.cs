@@ -83,6 +83,7 @@ public class SpellScript : MonoBehaviour //class public performance of magic
 				if (difer.magnitude > 5f) { 
 					belong.IsDeteted = true;
 					NetworkSynchronization.DDelObject (belong.Id, belong.Belong);
+					return;
 				} 
 			}
 
@@ -91,8 +92,8 @@ public class SpellScript : MonoBehaviour //class public performance of magic
 				//Image belonging to the struck object
 				BelongItem hitBelong = hit.collider.GetComponent<BelongItem> ();
 
-				// Bot hits are resolved only by the spell's owner, while Buff, Player and shield
-				// hits are resolved by the owner of the struck object.
+				// Bot hits are resolved only by the spell's owner, while Buff, Player, shield and
+				// globe hits are resolved by the owner of the struck object.
 				if (hit.collider.name == "Bot" && belong.Belong == guId) {//Hit the AI-controlled creature
 					//If you hit a bot, then the spell is removed.
 					belong.IsDeteted = true;
@@ -147,7 +148,7 @@ public class SpellScript : MonoBehaviour //class public performance of magic
 						if (target != null) {
 							//send the command to all player overview and their person identified 
 							//We send a command rotation jet to him all existing @ all this spell
-							oppBelong = hitBelong.Belong; oppId=hitBelong.Id;
+							oppBelong = hitBelong.Belong; oppId=hitBelong.ParId;
 							Vector3 ps = target.transform.position;
 							// Aims 0.15 above the target's position, the same lift used by the
 							// effect that follows a player.
@@ -191,7 +192,7 @@ public class SpellScript : MonoBehaviour //class public performance of magic
 						}
 						NetworkSynchronization.DDelObject (hitBelong.Id, hitBelong.Belong);//destroy the energy shield
 					}
-				}	else if (hit.collider.name == "GlobeOfInvulnerability") {//hit globe of invulnerability
+				}	else if (hit.collider.name == "GlobeOfInvulnerability" && hitBelong.Belong == guId) {//hit globe of invulnerability
 					//spell is simply destroyed without results
 					belong.IsDeteted = true;
 					NetworkSynchronization.DDelObject (belong.Id, belong.Belong);

@@ -63,7 +63,8 @@ public class BattleTests
 	[Fact]
 	public void SpellBarPicksCancelsAndCastsWithMana()
 	{
-		Scene s = Fresh.Training();
+		Scene s = Fresh.Training(new Hero { CurrentSpells = "FireArrow|0|DeathCoil" });
+		Assert.DoesNotContain(Host.Log, x => x.Contains("ArgumentOutOfRange"));
 		s.ClickCell("FireArrow");
 		Assert.Equal("FireArrow", MoveControll.NewSpellCast.Name);
 		Assert.Contains(GUI.Drawn, x => x.Text == "SpellOk");
@@ -141,7 +142,10 @@ public class BattleTests
 		s.ClickCell("MirorShield");
 		s.Until(() => s.Live("MirorShield").Count == 1);
 		s.BotCasts("FireBall");
+		s.Until(() => s.Live("FireBall").Count == 1);
+		SpellScript ball = s.Live("FireBall")[0].GetComponent<SpellScript>();
 		Assert.True(s.Until(() => BotScript.HP < 120f, 300));
+		Assert.Equal(0, ball.oppId);
 		Assert.Equal(120f - 25f - 1.5f * 11f, BotScript.HP);
 		Assert.Equal(120f, MoveControll.HP);
 
@@ -222,6 +226,9 @@ public class BattleTests
 		Assert.Equal(50f + 17f, MoveControll.MP);
 		s.Frames(1);
 		Assert.Contains(GUI.Drawn, x => x.Text == "MeanText");
+		MoveControll.HP = 2f;
+		MoveControll.DMagicInpact("naturesfury", 30);
+		Assert.Equal(2f, MoveControll.HP);
 		MoveControll.DMagicInpact("fireball", 1000);
 		Assert.Equal(0f, MoveControll.HP);
 	}
@@ -245,6 +252,8 @@ public class BattleTests
 	{
 		Scene s = Fresh.Training();
 		BotScript.HP = 5f;
+		s.Bot().GetComponent<BotScript>().MagicImpact("naturesfury", 30);
+		Assert.Equal(5f, BotScript.HP);
 		s.ClickCell("FireArrow");
 		s.Click(s.Bot().transform.position);
 		Assert.True(s.Until(() => GameSost.CSost == 100, 200));

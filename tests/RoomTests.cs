@@ -43,6 +43,15 @@ public class RoomTests
 		Assert.Equal(other.position, NetworkSynchronization.PlayerItemColletion.Single(x => x.Belong == bob.guid).GameObj.transform.position);
 		Assert.Contains(s.Live("name"), x => x.GetComponent<TextMesh>().text == "bob");
 
+		s.Send("AddObjectInCollection", room.rId, "GlobeOfInvulnerability", 1, bob.guid, other.position + new Vector3(0f, 0.15f, 0f), other.rotation, 10, 0);
+		s.Until(() => s.Live("GlobeOfInvulnerability").Count == 1 && MoveControll.TimerOfStart <= 0f, 300);
+		s.ClickCell("FireArrow");
+		s.Click(other.position);
+		s.Until(() => s.Live("FireArrow").Count == 1);
+		s.Frames(150);
+		Assert.Single(s.Live("FireArrow"));
+		Assert.Empty(s.Live("HitFlame"));
+
 		s.Send("RemovePlayersObjects", room.rId, bob.guid);
 		Assert.True(s.Until(() => GameSost.CSost == 100, 10));
 		Assert.Equal("This is a victory !!!", MainClient.SystemMessage);

@@ -51,7 +51,7 @@ public class SessionTests
 	public void HeroLoadsWithEquipmentSchoolsAndEmptySlots()
 	{
 		Hero hero = new Hero { lvl = 4, hat = 102, staff = 203, Hats = "101|102|", Staffs = "201|203", CurrentSpells = "FireArrow|0|FireBall|0" };
-		Fresh.LoggedIn(hero);
+		Scene s = Fresh.LoggedIn(hero);
 		Assert.Equal(4, Characters.lvl);
 		Assert.Equal(10 + 2 + 1, Characters.con);
 		Assert.Equal(5 + 2 + 3, Characters.intell);
@@ -67,6 +67,11 @@ public class SessionTests
 		Assert.Null(Characters.SpellBook[3].Spell);
 		Assert.Equal(130f, MoveControll.HP);
 		Assert.Equal(170f, MoveControll.MP);
+
+		s.Client.AddComponent<DressCollection>();
+		s.Client.AddComponent<SpellBook>();
+		s.Frames(1);
+		Assert.Equal(new[] { 10, 10, 18, 10 }, new[] { DressCollection.HatesCollection.Count, DressCollection.StaffsCollection.Count, SpellBook.MainBook.Count, SpellBook.SpellsRects.Count });
 	}
 
 	[Fact]
