@@ -33,7 +33,7 @@ public class MoveControll : MonoBehaviour {
 
 	public static int RoomNum;
 
-	public delegate void DelegatMagicInpact(String inpact,Int32 intell);
+	public delegate void DelegatMagicInpact(string inpact,int intell);
 	public static DelegatMagicInpact DMagicInpact;
 	public Transform spawnBuff1, spawnBuff2;
 	public float LerpValue;
@@ -546,7 +546,7 @@ public class MoveControll : MonoBehaviour {
 	/// Damage and effects come from the caster's intell; several names can arrive, each matched on
 	/// its own.
 	/// </summary>
-	public void MagicImpact(String impact, Int32 intell)
+	public void MagicImpact(string impact, int intell)
 	{
 		try
 		{

@@ -414,7 +414,7 @@ public class NetworkSynchronization : MonoBehaviour {
 	[RPC]
 	private void SendSpellRotateAsClientObject(int identy, string belong, Quaternion rot, string oppBelong, int oppId){
 		try{
-		GameObject findTarget = null; ;
+		GameObject findTarget = null;
 		var search = from item in PlayerItemColletion
 			where item.Belong == belong
 				select item;

@@ -46,7 +46,7 @@ public class ObjectPool : MonoBehaviour
 			
 			for( int n = 0; n < bufferAmount; n++ )
 			{
-				GameObject newObj = Instantiate( objectPrefab ) as GameObject;
+				GameObject newObj = Instantiate( objectPrefab );
 				// Instantiate appends "(Clone)" to the name; resetting it lets PoolObject find the
 				// prefab slot, otherwise the object would never be pooled.
 				newObj.name = objectPrefab.name;
@@ -85,7 +85,7 @@ public class ObjectPool : MonoBehaviour
 				{
 					GameObject newObjectInstance = Instantiate( objectPrefabs[i],
 						             pos,
-						             rot ) as GameObject;
+						             rot );
 					newObjectInstance.name = objectType;
 					
 					return newObjectInstance;
