@@ -351,8 +351,7 @@ public class MoveControll : MonoBehaviour {
 				{
 					MP -= currentSpell.ManaCost;
 
-					Vector3 endVector = hit.point;
-					Vector3 direction = new Vector3 (endVector.x, PlayerPerson.transform.position.y, hit.point.z) - PlayerPerson.transform.position;
+					Vector3 direction = new Vector3 (hit.point.x, PlayerPerson.transform.position.y, hit.point.z) - PlayerPerson.transform.position;
 					Quaternion spawnRotation = Quaternion.FromToRotation (Vector3.forward, direction);
 					// The projectile starts 0.15 up and 0.2 along the flat aim direction from the
 					// hero; clicking the hero's own spot gives a zero direction.

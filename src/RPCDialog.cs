@@ -478,7 +478,7 @@ public class RPCDialog : MonoBehaviour
 					this.transform.position = new Vector3(tr.transform.position.x, spawn.transform.position.y, tr.transform.position.z);
 					tr.gameObject.layer = 8;
 					
-					NetworkSynchronization.DCreateObject.Invoke("Player", new Vector3(tr.transform.position.x, tr.transform.position.y, tr.transform.position.z), tr.transform.rotation, 
+					NetworkSynchronization.DCreateObject.Invoke("Player", tr.transform.position, tr.transform.rotation, 
 					                                            string.Empty, -1);
 				}
 				
@@ -498,7 +498,7 @@ public class RPCDialog : MonoBehaviour
 				if(tr.name == "2")
 				{
 					NetworkSynchronization.DCreateObject.Invoke("Bot", 
-					                                            new Vector3(tr.transform.position.x, tr.transform.position.y, tr.transform.position.z), tr.transform.rotation, string.Empty, -1);
+					                                            tr.transform.position, tr.transform.rotation, string.Empty, -1);
 				}
 			}
 		}
@@ -548,7 +548,7 @@ public class RPCDialog : MonoBehaviour
 					this.transform.position = new Vector3(tr.transform.position.x, spawn.transform.position.y, tr.transform.position.z);
 					tr.gameObject.layer = 8;
 					
-					NetworkSynchronization.DCreateObject.Invoke("Player", new Vector3(tr.transform.position.x, tr.transform.position.y, tr.transform.position.z), tr.transform.rotation, 
+					NetworkSynchronization.DCreateObject.Invoke("Player", tr.transform.position, tr.transform.rotation, 
 					                                            string.Empty, -1);
 				}
 				else if(tr.name == "2" && place == 2)
@@ -558,7 +558,7 @@ public class RPCDialog : MonoBehaviour
 					this.transform.position = new Vector3(tr.transform.position.x, spawn.transform.position.y, tr.transform.position.z);
 					tr.gameObject.layer = 8;
 					
-					NetworkSynchronization.DCreateObject.Invoke("Player", new Vector3(tr.transform.position.x, tr.transform.position.y, tr.transform.position.z), tr.transform.rotation, 
+					NetworkSynchronization.DCreateObject.Invoke("Player", tr.transform.position, tr.transform.rotation, 
 					                                            string.Empty, -1);
 				}
 				
@@ -667,7 +667,7 @@ public class RPCDialog : MonoBehaviour
 					{
 						Vector3 PlayerPosition = tr.transform.position + tr.transform.right * -1.2f;
 						
-						NetworkSynchronization.DCreateObject.Invoke("Player", new Vector3(PlayerPosition.x, PlayerPosition.y, PlayerPosition.z), 
+						NetworkSynchronization.DCreateObject.Invoke("Player", PlayerPosition, 
 						                                            tr.transform.rotation, string.Empty, -1);
 						this.transform.position = new Vector3(tr.transform.position.x, spawn.transform.position.y, tr.transform.position.z) +
 							transform.right * -1.2f;
@@ -676,7 +676,7 @@ public class RPCDialog : MonoBehaviour
 					{
 						Vector3 PlayerPosition = tr.transform.position + tr.transform.right * 1.2f;
 						
-						NetworkSynchronization.DCreateObject.Invoke("Player", new Vector3(PlayerPosition.x, PlayerPosition.y, PlayerPosition.z), 
+						NetworkSynchronization.DCreateObject.Invoke("Player", PlayerPosition, 
 						                                            tr.transform.rotation, string.Empty, -1);
 						this.transform.position = new Vector3(tr.transform.position.x, spawn.transform.position.y, tr.transform.position.z) +
 							transform.right * 1.2f;
@@ -692,7 +692,7 @@ public class RPCDialog : MonoBehaviour
 					{
 						Vector3 PlayerPosition = tr.transform.position + tr.transform.right * -1.2f;
 						
-						NetworkSynchronization.DCreateObject.Invoke("Player", new Vector3(PlayerPosition.x, PlayerPosition.y, PlayerPosition.z), 
+						NetworkSynchronization.DCreateObject.Invoke("Player", PlayerPosition, 
 						                                            tr.transform.rotation, string.Empty, -1);
 						this.transform.position = new Vector3(tr.transform.position.x, spawn.transform.position.y, tr.transform.position.z) +
 							transform.right * -1.2f;
@@ -701,7 +701,7 @@ public class RPCDialog : MonoBehaviour
 					{
 						Vector3 PlayerPosition = tr.transform.position + tr.transform.right * 1.2f;
 						
-						NetworkSynchronization.DCreateObject.Invoke("Player", new Vector3(PlayerPosition.x, PlayerPosition.y, PlayerPosition.z), 
+						NetworkSynchronization.DCreateObject.Invoke("Player", PlayerPosition, 
 						                                            tr.transform.rotation, string.Empty, -1);
 						this.transform.position = new Vector3(tr.transform.position.x, spawn.transform.position.y, tr.transform.position.z) +
 							transform.right * 1.2f;
@@ -789,10 +789,9 @@ public class RPCDialog : MonoBehaviour
 		BotScript.isCourse = false;
 		BotScript.TimerOfStart = 3f;
 		
-		List<SpellCell> spells = Characters.SpellBook;
-		foreach (SpellCell sell in spells.Where(x => x.IsHaveSpell == true)) 
+		foreach (SpellCell cell in Characters.SpellBook.Where(x => x.IsHaveSpell == true)) 
 		{
-			sell.Spell.CurrentCooldown = sell.Spell.Cooldown;
+			cell.Spell.CurrentCooldown = cell.Spell.Cooldown;
 		}
 		if (isWin == 1) 
 		{
@@ -888,10 +887,9 @@ public class RPCDialog : MonoBehaviour
 				BotScript.isCourse = false;
 				BotScript.TimerOfStart = 3f;
 				
-				List<SpellCell> spells = Characters.SpellBook;
-				foreach(SpellCell sell in spells.Where(x => x.IsHaveSpell == true))
+				foreach(SpellCell cell in Characters.SpellBook.Where(x => x.IsHaveSpell == true))
 				{
-					sell.Spell.CurrentCooldown = sell.Spell.Cooldown;
+					cell.Spell.CurrentCooldown = cell.Spell.Cooldown;
 				}
 				transform.position = startPos;
 			}

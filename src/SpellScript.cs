@@ -152,8 +152,8 @@ public class SpellScript : MonoBehaviour //class public performance of magic
 							Vector3 ps = target.transform.position;
 							// Aims 0.15 above the target's position, the same lift used by the
 							// effect that follows a player.
-							Vector3 Rot = new Vector3(ps.x,target.transform.position.y+0.15f,target.transform.position.z) - NowPos;
-							SpellRot = Quaternion.FromToRotation (Vector3.forward, Rot);
+							Vector3 direction = new Vector3(ps.x,ps.y+0.15f,ps.z) - NowPos;
+							SpellRot = Quaternion.FromToRotation (Vector3.forward, direction);
 							NetworkSynchronization.DSpellRotate (belong.Id, belong.Belong, SpellRot,oppBelong,oppId);
 						} else {//otherwise, reverse vertically
 							// With no original caster found, the spell is turned to fly backward
