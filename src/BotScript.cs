@@ -47,7 +47,7 @@ public class BotScript : MonoBehaviour {
 
     private void OnEnable()
     {
-        // Starts above the 10-second threshold in SpellName, so Blindness may be cast on the first
+        // Starts above the 10-second threshold in ChooseSpell, so Blindness may be cast on the first
         // try; casting it resets the timer to 0.
         TimerOfBleend = 13f;
 
@@ -197,13 +197,13 @@ public class BotScript : MonoBehaviour {
 
                     // The target is this client's item with Identy 0. First throws if no such item
                     // exists.
-                    GameObject botGO = NetworkSynchronization.PlayerItemColletion.Where(x => x.Belong == Network.player.guid).First(x => x.Identy == 0).GameObj;
+                    GameObject targetGO = NetworkSynchronization.PlayerItemColletion.Where(x => x.Belong == Network.player.guid).First(x => x.Identy == 0).GameObj;
 
-                    Vector3 newforvard = botGO.transform.position - ThisPos;
+                    Vector3 newforvard = targetGO.transform.position - ThisPos;
 					//поворачиваем в направлении цели
 					Quaternion lookAtRotation = Quaternion.FromToRotation(Vector3.forward, newforvard);
 
-                    Spell spli = SpellName();
+                    Spell spli = ChooseSpell();
 
                     //касть заклинание от лица бота
                     if (spli != null)
@@ -220,9 +220,9 @@ public class BotScript : MonoBehaviour {
                             {
                                 // The storm is spawned 3 units above the target with a rotation
                                 // pointing straight down at it.
-                                newforvard = botGO.transform.position - new Vector3(botGO.transform.position.x, botGO.transform.position.y + 3f, botGO.transform.position.z);
+                                newforvard = targetGO.transform.position - new Vector3(targetGO.transform.position.x, targetGO.transform.position.y + 3f, targetGO.transform.position.z);
                                 Quaternion lookAtRotation3 = Quaternion.FromToRotation(Vector3.forward, newforvard);
-                                NetworkSynchronization.DCreateObject(spli.Name, new Vector3(botGO.transform.position.x, botGO.transform.position.y + 3f, botGO.transform.position.z), lookAtRotation3, spli.School, 1);
+                                NetworkSynchronization.DCreateObject(spli.Name, new Vector3(targetGO.transform.position.x, targetGO.transform.position.y + 3f, targetGO.transform.position.z), lookAtRotation3, spli.School, 1);
                             }
                             else
                             {
@@ -283,7 +283,7 @@ public class BotScript : MonoBehaviour {
 	
 	//вычислиля какое заклинаниенибудь употребить
 	
-	private Spell SpellName()
+	private Spell ChooseSpell()
 	{
 		
 		Spell tp_sp;
@@ -376,17 +376,17 @@ public class BotScript : MonoBehaviour {
 			if (isCourse)
 			{
 				isCourse = false;
-                int freequency = 1;
-                // Items with Identy below freequency are kept: 0 and 1 while isLive is true,
+                int PlayerIdenty = 1;
+                // Items with Identy below PlayerIdenty are kept: 0 and 1 while isLive is true,
                 // otherwise 0 only. All higher items on every owner are deleted.
                 if (isLive)
                 {
-                    freequency += 1;
+                    PlayerIdenty += 1;
                 }              
 
                 // This deletes while enumerating a deferred Where over the shared collection. If
                 // DDelObject removes from that collection, the loop throws.
-                foreach (PlayerItem u in NetworkSynchronization.PlayerItemColletion.Where(x => x.Identy >= freequency))
+                foreach (PlayerItem u in NetworkSynchronization.PlayerItemColletion.Where(x => x.Identy >= PlayerIdenty))
                 {
                     NetworkSynchronization.DDelObject(u.Identy, u.Belong);                
                 }			

@@ -170,15 +170,15 @@ public class RPCDialog : MonoBehaviour
 	{
 		try
 		{
-			int inTell = DressCollection.HatesCollection.First (x => x.id == hat).intell + DressCollection.StaffsCollection.First (x => x.id == staff).intell;
-			int cOn = DressCollection.HatesCollection.First (x => x.id == hat).con + DressCollection.StaffsCollection.First (x => x.id == staff).con;
-			int mEan = DressCollection.HatesCollection.First (x => x.id == hat).mean + DressCollection.StaffsCollection.First (x => x.id == staff).mean;
+			int dressIntell = DressCollection.HatesCollection.First (x => x.id == hat).intell + DressCollection.StaffsCollection.First (x => x.id == staff).intell;
+			int dressCon = DressCollection.HatesCollection.First (x => x.id == hat).con + DressCollection.StaffsCollection.First (x => x.id == staff).con;
+			int dressMean = DressCollection.HatesCollection.First (x => x.id == hat).mean + DressCollection.StaffsCollection.First (x => x.id == staff).mean;
 			Characters.lvl = lvl;
 			Characters.poit = point;
 			Characters.exp = exp;
-			Characters.con = con + cOn;
-			Characters.intell = intell + inTell;
-			Characters.mean = mean + mEan;
+			Characters.con = con + dressCon;
+			Characters.intell = intell + dressIntell;
+			Characters.mean = mean + dressMean;
 			Characters.hat = hat;
 			Characters.staff = staff;
 			Characters.goold = goold;
